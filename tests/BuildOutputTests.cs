@@ -36,8 +36,8 @@ namespace DesktopAlert.Tests
             reader.GetResourceData("themes/generic.baml", out _, out byte[] baml);
 
             // BAML writes the name with its length in front, so PART_CloseButton2 does not match.
-            byte[] name = new byte[] { 16 }.Concat("PART_CloseButton"u8.ToArray()).ToArray();
-            Assert.Contains(Enumerable.Range(0, baml.Length - name.Length), i => baml.AsSpan(i, name.Length).SequenceEqual(name));
+            byte[] name = [16, .. "PART_CloseButton"u8];
+            Assert.True(baml.AsSpan().IndexOf(name) >= 0);
         }
     }
 }
