@@ -83,12 +83,13 @@ namespace DesktopAlert
         /// </summary>
         public void BeginAlert()
         {
+            // Stops any pending delayed fade-out so it cannot fire after this showing starts,
+            // also when EndAlert left the alert open while the delay runs.
+            if (_fadeoutDelayTimer != null)
+                _fadeoutDelayTimer.Stop();
+
             if (!_isOpen)
             {
-                // Stops any pending delayed fade-out so it cannot fire after this showing starts.
-                if (_fadeoutDelayTimer != null)
-                    _fadeoutDelayTimer.Stop();
-
                 this.Visibility = Visibility.Visible;
                 _isOpen = true;
 
