@@ -63,6 +63,8 @@ namespace DesktopAlert
             _fadeOutAnimation = new DoubleAnimation();
             _fadeOutAnimation.To = 0;
             _fadeOutAnimation.Duration = new Duration(TimeSpan.Parse("0:0:1.5"));
+            // Attached once here, so repeated fade-outs do not pile up handlers.
+            _fadeOutAnimation.Completed += (sender, e) => { CloseWindow(); };
 
 
             // The handler is kept in a field so RemoveDelayTimer can detach this same delegate.
@@ -191,7 +193,6 @@ namespace DesktopAlert
         public void FadeOut()
         {
             _fadeoutDelayTimer.Stop();
-            _fadeOutAnimation.Completed += (sender, e) => { CloseWindow(); };
             // SnapshotAndReplace with no From makes the fade-out start from the current opacity,
             // so an alert cut off mid fade-in does not jump back to full opacity.
             this.BeginAnimation(Window.OpacityProperty, _fadeOutAnimation, HandoffBehavior.SnapshotAndReplace);
